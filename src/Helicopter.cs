@@ -1,0 +1,28 @@
+using UnityEngine;
+
+public class Helicopter : MonoBehaviour
+{
+    public float speed;
+    public float minDistance;
+
+    void Update()
+    {
+        // Horizontal chase only: the vertical gap is dropped so the helicopter keeps its own
+        // height.
+        var dir = GameController.runtime.monster.transform.position - transform.position;
+        dir.y = 0;
+        // Stops closing in once within minDistance, so it hovers instead of jittering on top of
+        // the monster.
+        if (dir.magnitude > minDistance)
+        {
+            transform.position += dir.normalized * Time.deltaTime * speed;
+        }
+        transform.LookAt(GameController.runtime.monster.transform, Vector3.zero);
+        var angles = transform.rotation.eulerAngles;
+        // Pitch and roll are clamped to ±10 degrees so it only tilts slightly while yaw still
+        // tracks the monster.
+        angles.x = Mathf.Clamp(angles.x, -10, 10);
+        angles.z = Mathf.Clamp(angles.z, -10, 10);
+        transform.rotation = Quaternion.Euler(angles);
+    }
+}
