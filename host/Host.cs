@@ -37,8 +37,20 @@ public static class Host
         Application.dataPath = dataPath;
         Engine.scenes.Clear();
         Engine.scenes.Add(new KeyValuePair<string, Action>("Temp", Scenes.BuildTemp));
+        Engine.scenes.Add(new KeyValuePair<string, Action>("Main", Scenes.BuildMain));
         Application.LoadLevel(0);
         for (int i = 0; i < 10 && (GameController.runtime == null || GameController.runtime.monster == null); i++)
+        {
+            Engine.Step();
+        }
+    }
+
+    /// <summary>
+    /// A Main scene that has just loaded builds its city in the next frame.
+    /// </summary>
+    private static void StartMain()
+    {
+        if (GameController.runtime != null && GameController.runtime.monster == null)
         {
             Engine.Step();
         }
@@ -84,6 +96,7 @@ public static class Host
         {
             return "commands: click X Y, key NAME, hold NAME SECONDS, wait SECONDS, ok";
         }
+        StartMain();
         return Status();
     }
 
