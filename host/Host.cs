@@ -38,6 +38,7 @@ public static class Host
         Engine.scenes.Clear();
         Engine.scenes.Add(new KeyValuePair<string, Action>("Temp", Scenes.BuildTemp));
         Engine.scenes.Add(new KeyValuePair<string, Action>("Main", Scenes.BuildMain));
+        Engine.scenes.Add(new KeyValuePair<string, Action>("Editor", Scenes.BuildEditor));
         Application.LoadLevel(0);
         for (int i = 0; i < 10 && (GameController.runtime == null || GameController.runtime.monster == null); i++)
         {
@@ -46,11 +47,12 @@ public static class Host
     }
 
     /// <summary>
-    /// A Main scene that has just loaded builds its city in the next frame.
+    /// A scene that has just loaded starts in the next frame: Main builds its city there, the
+    /// Editor its grid.
     /// </summary>
-    private static void StartMain()
+    private static void StartScene()
     {
-        if (GameController.runtime != null && GameController.runtime.monster == null)
+        if ((GameController.runtime != null && GameController.runtime.monster == null) || (Edt_Controller.runtime != null && Edt_Controller.runtime.cells == null))
         {
             Engine.Step();
         }
@@ -63,10 +65,16 @@ public static class Host
     {
         string[] words = command.Split(new char[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
         string verb = words.Length > 0 ? words[0] : "";
+        string clicked = "";
         if (verb == "click")
         {
             Input.Click(Number(words[1]), Number(words[2]));
             Engine.Step();
+            Edt_Cell cell = Engine.Pick(Input.mousePosition) as Edt_Cell;
+            if (cell != null)
+            {
+                clicked = ", clicked (" + cell.cell.x + "," + cell.cell.y + ") " + cell.GetComponent<Renderer>().material.name;
+            }
         }
         else if (verb == "key")
         {
@@ -96,8 +104,8 @@ public static class Host
         {
             return "commands: click X Y, key NAME, hold NAME SECONDS, wait SECONDS, ok";
         }
-        StartMain();
-        return Status();
+        StartScene();
+        return Status() + clicked;
     }
 
     /// <summary>
@@ -119,6 +127,10 @@ public static class Host
                 line += ", window: " + game.lbl_info_title.text + " " + game.lbl_info_text.text.Replace("\n", "");
             }
             return line;
+        }
+        if (Edt_Controller.runtime != null)
+        {
+            return time + "Editor: " + string.Join(" ", GUILayout.boxes.Select(b => "[" + b + "]"));
         }
         return time + Engine.scenes[Application.loadedLevel].Key;
     }

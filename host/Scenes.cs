@@ -3,6 +3,8 @@
 // scenes and prefabs would.
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
+using JsonFx.Json;
 using UnityEngine;
 
 public static class Scenes
@@ -66,6 +68,29 @@ public static class Scenes
         helicopter.transform.position = new Vector3(-3, 3, 2);
         helicopter.speed = 2;
         helicopter.minDistance = 2;
+    }
+
+    /// <summary>
+    /// Scene 2: the editor's camera, looking straight down over cell (5,2), so that a cell is 60
+    /// pixels and the screen's centre is that cell.
+    /// </summary>
+    public static void BuildEditor()
+    {
+        City city = JsonReader.Deserialize<City>(File.ReadAllText(GameController.filename));
+        GameObject camera = new GameObject("EditorCamera");
+        camera.transform.position = new Vector3(5, 10, 2);
+        camera.transform.rotation = Quaternion.Euler(90, 0, 0);
+        Camera cam = camera.AddComponent<Camera>();
+        cam.orthographic = true;
+        cam.orthographicSize = 5;
+        Edt_Controller editor = camera.AddComponent<Edt_Controller>();
+        editor.prefab_cell = Engine.Asset("Cell");
+        editor.prefab_cell.AddComponent<Edt_Cell>();
+        AddRenderer(editor.prefab_cell);
+        string[] names = { "Road", "Square", "Egg", "StartCell", "Heal", "Building0", "Building1", "Building2", "GlassBuilding", "Enemy" };
+        editor.materials = names.Select(n => new Material { name = n }).ToList();
+        editor.undefMat = new Material { name = "#undef" };
+        editor.citySize = new Vector2(city.cells.Count, city.cells[0].Count);
     }
 
     private static GameObject Child(GameObject parent, string name)

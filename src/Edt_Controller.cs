@@ -1,7 +1,9 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using UnityEngine;
+using JsonFx.Json;
 
 public class Edt_Controller : MonoBehaviour
 {
@@ -26,7 +28,8 @@ public class Edt_Controller : MonoBehaviour
 
     void Start()
     {
-
+        city = JsonReader.Deserialize<City>(File.ReadAllText(GameController.filename));
+        Init();
     }
 
     /// <summary>
@@ -317,6 +320,7 @@ public class Edt_Controller : MonoBehaviour
 
     private void Save()
     {
+        File.WriteAllText(GameController.filename, JsonWriter.Serialize(city));
     }
 
     /// <summary>
