@@ -78,8 +78,6 @@ namespace UnityEngine
             get { return parentTransform == null ? localScale : Vector3.Scale(parentTransform.lossyScale, localScale); }
         }
 
-        public int childCount { get { return children.Count; } }
-
         public Transform GetChild(int index)
         {
             return children[index];
@@ -100,7 +98,7 @@ namespace UnityEngine
 
         /// <summary>
         /// Turns the forward axis toward the target. The view stays level: an up of zero, the only
-        /// one that the game passes, is taken as Vector3.up.
+        /// one that the game passes, is taken as the world's up.
         /// </summary>
         public void LookAt(Transform target, Vector3 worldUp)
         {
