@@ -157,7 +157,7 @@ public class Edt_Controller : MonoBehaviour
             {
                 additionalInfo = 0;
             }
-            if (additionalInfo == 3)
+            if (additionalInfo >= 3)
             {
                 additionalInfo = 0;
             }

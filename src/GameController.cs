@@ -883,7 +883,6 @@ public class GameController : MonoBehaviour
             Vector2 playerPosition = new Vector2(monster.cam.cam.WorldToScreenPoint(monster.transform.position).x
                                                 , monster.cam.cam.WorldToScreenPoint(monster.transform.position).y);
 
-            playerPosition.y = Screen.height - playerPosition.y;
             Vector2 clickNormal = clickPoint - playerPosition;
 
             Dictionary<KeyValuePair<int, int>, Cell> availableCells = new Dictionary<KeyValuePair<int, int>, Cell>();

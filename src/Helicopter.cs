@@ -17,12 +17,12 @@ public class Helicopter : MonoBehaviour
         {
             transform.position += dir.normalized * Time.deltaTime * speed;
         }
-        transform.LookAt(GameController.runtime.monster.transform, Vector3.zero);
+        transform.LookAt(GameController.runtime.monster.transform, Vector3.up);
         var angles = transform.rotation.eulerAngles;
         // Pitch and roll are clamped to ±10 degrees so it only tilts slightly while yaw still
         // tracks the monster.
-        angles.x = Mathf.Clamp(angles.x, -10, 10);
-        angles.z = Mathf.Clamp(angles.z, -10, 10);
+        angles.x = Mathf.Clamp(Mathf.DeltaAngle(0, angles.x), -10, 10);
+        angles.z = Mathf.Clamp(Mathf.DeltaAngle(0, angles.z), -10, 10);
         transform.rotation = Quaternion.Euler(angles);
     }
 }

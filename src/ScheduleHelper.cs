@@ -22,7 +22,7 @@ public class ScheduleHelper : SingletonGameObject<ScheduleHelper>
         {
             for (var i = 0; i < mTaskList.Count; i++)
             {
-                if (mTaskList[i].IsBroken) mTaskList.RemoveAt(i);
+                if (mTaskList[i].IsBroken) mTaskList.RemoveAt(i--);
                 else if(mTaskList[i].IsReady) {
                     mTaskList[i].Invoke();
                     // Step back so this slot is checked again: the plan just run now reports

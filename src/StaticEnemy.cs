@@ -49,8 +49,7 @@ public class StaticEnemy : MonoBehaviour
 
     /// <summary>
     /// additionalInfo picks the facing: 0 is +y, 1 is +x, 2 is -y, 3 is -x. The list runs from the
-    /// enemy's own cell out to shotDistance cells, so 5 cells in all. Index lookups have no bounds
-    /// check, so an enemy near the grid edge fails here.
+    /// enemy's own cell out to shotDistance cells, so 5 cells in all, fewer where the grid ends.
     /// </summary>
     private void InitTargetCells()
     {
@@ -76,7 +75,11 @@ public class StaticEnemy : MonoBehaviour
         }
         for (int i = 0; i < shotDistance + 1; i++)
         {
-            var targetCell = GameController.runtime.city.cells[cell.x + shiftX * i][cell.y + shiftY * i];
+            var targetCell = GameController.runtime.GetNeighbor(cell, shiftX * i, shiftY * i);
+            if (targetCell == null)
+            {
+                break;
+            }
             targetCells.Add(targetCell);
         }
     }

@@ -33,7 +33,7 @@ public class EditorTests : GameTest
     {
         Play("key F1");
         string[] brushes = { "1", "Road", "2", "Square", "3", "Building0", "3", "Building1", "3", "Building2", "3", "Building0",
-            "4", "Enemy", "5", "GlassBuilding", "6", "Heal", "7", "Egg", "8", "StartCell" };
+            "4", "Enemy", "5", "GlassBuilding", "3", "Building0", "6", "Heal", "7", "Egg", "8", "StartCell" };
 
         for (int i = 0; i < brushes.Length; i += 2)
         {

@@ -59,6 +59,12 @@ public class MainTests : GameTest
         Assert.Equal(Monster.State.WaitingForTurn, Monster.state);
         Assert.Equal(9, Monster.curCell.x);
         Assert.Equal(2, Monster.curCell.y);
+
+        Monster.cam.transform.rotation = Quaternion.Euler(50, 45, 0);
+        Vector3 seen = Monster.cam.cam.WorldToScreenPoint(Monster.transform.position);
+        Play("click " + Mathf.RoundToInt(seen.x - 100) + " " + Mathf.RoundToInt(seen.y - 20), "wait 0.1");
+
+        Assert.True(Monster.speed.x < 0);
     }
 
     [Fact]
@@ -255,6 +261,11 @@ public class MainTests : GameTest
         Vector3 gap = Monster.transform.position - helicopter.transform.position;
         Assert.Equal(height, helicopter.transform.position.y);
         Assert.InRange(new Vector2(gap.x, gap.z).magnitude, helicopter.minDistance - helicopter.speed * Time.deltaTime, helicopter.minDistance);
+
+        helicopter.transform.position -= new Vector3(0, 4, 0);
+        Play("wait 0.1");
+
+        Assert.Equal(350, helicopter.transform.rotation.eulerAngles.x, 3);
     }
 
     [Fact]

@@ -56,6 +56,7 @@ namespace UnityEngine
 
         public static Vector3 zero { get { return new Vector3(0, 0, 0); } }
         public static Vector3 one { get { return new Vector3(1, 1, 1); } }
+        public static Vector3 up { get { return new Vector3(0, 1, 0); } }
 
         public float sqrMagnitude { get { return x * x + y * y + z * z; } }
         public float magnitude { get { return (float)Math.Sqrt(sqrMagnitude); } }
@@ -232,6 +233,23 @@ namespace UnityEngine
         public static float Clamp(float value, float min, float max)
         {
             return Math.Max(min, Math.Min(max, value));
+        }
+
+        /// <summary>
+        /// The shortest turn from current to target, in degrees from -180 to 180.
+        /// </summary>
+        public static float DeltaAngle(float current, float target)
+        {
+            float delta = (target - current) % 360;
+            if (delta > 180)
+            {
+                delta -= 360;
+            }
+            else if (delta < -180)
+            {
+                delta += 360;
+            }
+            return delta;
         }
 
         public static float Atan2(float y, float x)

@@ -97,8 +97,8 @@ namespace UnityEngine
         }
 
         /// <summary>
-        /// Turns the forward axis toward the target. The view stays level: an up of zero, the only
-        /// one that the game passes, is taken as the world's up.
+        /// Turns the forward axis toward the target. The view stays level: the world's up is the only
+        /// one that the game passes.
         /// </summary>
         public void LookAt(Transform target, Vector3 worldUp)
         {
