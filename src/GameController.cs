@@ -97,11 +97,11 @@ public class GameController : MonoBehaviour
         }
     }
 
-    public F__ck fck;
+    public ObjectPool pool;
 
     private void Awake()
     {
-        fck = new F__ck();
+        pool = new ObjectPool();
 
         runtime = this;
 
@@ -512,7 +512,7 @@ public class GameController : MonoBehaviour
         PlaySound("boom", true);
         monster.cam.BombDropped();
 
-        GameObject expl = fck.GetInstance(monster.rocketExplosion);
+        GameObject expl = pool.GetInstance(monster.rocketExplosion);
         expl.transform.parent = null;
         foreach (Transform a in expl.transform)
         {
@@ -523,7 +523,7 @@ public class GameController : MonoBehaviour
         expl.SetActive(true);
 
         // The pooled explosion is handed back after 5 s.
-        Schedule.Action(() => fck.ReturnInstance(expl), 5);
+        Schedule.Action(() => pool.ReturnInstance(expl), 5);
 
         int radius = 3;
 
@@ -663,7 +663,7 @@ public class GameController : MonoBehaviour
                 //animation!
                 monster.curCell.visual.FindChild("b").GetComponent<Animation>().Play();
 
-                GameObject eff = fck.GetInstance(prefab_glassBuilding_destroy);
+                GameObject eff = pool.GetInstance(prefab_glassBuilding_destroy);
 
                 eff.transform.position = monster.curCell.visual.position;
 
@@ -671,7 +671,7 @@ public class GameController : MonoBehaviour
                 ps.Clear();
                 ps.time = 0;
 
-                Schedule.Action(() => fck.ReturnInstance(eff), 5);
+                Schedule.Action(() => pool.ReturnInstance(eff), 5);
 
                 // Renaming "b" makes FindChild("b") fail afterwards, so the destruction runs once
                 // per building.
@@ -786,8 +786,8 @@ public class GameController : MonoBehaviour
 
     private void SpawnBuildingHitEff(Cell building)
     {
-        GameObject eff = fck.GetInstance(prefab_buildingHit_eff);
-        Schedule.Action(() => fck.ReturnInstance(eff), 2);
+        GameObject eff = pool.GetInstance(prefab_buildingHit_eff);
+        Schedule.Action(() => pool.ReturnInstance(eff), 2);
         ParticleSystem ps = eff.GetComponent<ParticleSystem>();
         ps.Clear();
         ps.time = 0;

@@ -64,7 +64,7 @@ public class ScheduleTests
     {
         Engine.Reset();
         GameObject prefab = Engine.Asset("Effect");
-        F__ck pool = new F__ck();
+        ObjectPool pool = new ObjectPool();
         GameObject first = pool.GetInstance(prefab);
 
         Assert.NotSame(first, pool.GetInstance(prefab));

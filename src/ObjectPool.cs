@@ -5,7 +5,7 @@ using UnityEngine;
 /// <summary>
 /// Object pool that reuses inactive instances per prefab, searching linearly.
 /// </summary>
-public class F__ck
+public class ObjectPool
 {
     private List<Pair> instances = new List<Pair>();
 
@@ -18,7 +18,7 @@ public class F__ck
         {
             p = new Pair();
             p.prefab = prefab;
-            p.instance = (GameObject)GameObject.Instantiate(prefab);
+            p.instance = GameObject.Instantiate(prefab);
             instances.Add(p);
         }
         p.instance.SetActive(true);
