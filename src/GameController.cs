@@ -163,10 +163,10 @@ public class GameController : MonoBehaviour
                     {
                         if (!cell.IsGlassBuilding && !cell.IsTree)
                         {
-                            Transform rood_t = inst.transform.GetChild(0);
+                            Transform roof_t = inst.transform.GetChild(0);
 
                             int colorIndex = Random.Range(0, buildingsRoofsColors.Count);
-                            rood_t.GetComponent<MeshRenderer>().materials
+                            roof_t.GetComponent<MeshRenderer>().materials
                                     .FirstOrDefault(a => a.name.Contains("Pattern_roof_1"))
                                     .color = buildingsRoofsColors[colorIndex];
                         }
@@ -419,8 +419,7 @@ public class GameController : MonoBehaviour
             cell_y = Mathf.FloorToInt(localPos.z);
         }
 
-        Cell cell = city.cells[cell_x][cell_y];
-        return cell;
+        return city.cells[cell_x][cell_y];
     }
 
     void Start()
@@ -779,7 +778,7 @@ public class GameController : MonoBehaviour
             Texture2D brokenTex = brokenBuildingsTextures.FirstOrDefault(a => a.name.ToLower().Contains(rend.materials[i].mainTexture.name.ToLower()));
             if (brokenTex != null)
             {
-                rend.materials[i].mainTexture = brokenTex as Texture;
+                rend.materials[i].mainTexture = brokenTex;
             }
         }
     }
