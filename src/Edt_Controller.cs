@@ -55,8 +55,7 @@ public class Edt_Controller : MonoBehaviour
             cells.Add(new List<Edt_Cell>());
             for (int y = 0; y < citySize.y; y++)
             {
-                var p = prefab_cell;
-                var go = (GameObject)Instantiate(p);
+                var go = Instantiate(prefab_cell);
                 go.transform.parent = cellsParent;
                 go.transform.localPosition = new Vector3(x, 0, y);
 
@@ -85,8 +84,8 @@ public class Edt_Controller : MonoBehaviour
     /// </summary>
     public void CellClicked(Edt_Cell cell)
     {
-        var startCell = Cell.IsStartCell(currentType, additionalInfo);
-        if (startCell && cell != this.startCell)
+        var isStartCell = Cell.IsStartCell(currentType, additionalInfo);
+        if (isStartCell && cell != this.startCell)
         {
             if (this.startCell != null)
             {
